@@ -314,6 +314,7 @@ namespace Intel.SmartPin
                 RegistryKey smartPinKey = SmartPinRegistry.GetSmartPinKey(true);
                 string valueKeyName = SmartPinRegistry.START_UP_VALUE_KEY;
                 SmartPinRegistry.SetBoolValue(smartPinKey,valueKeyName,true);
+                smartPinKey.Close();
                 this.profileManager = new ProfileManager();
                 ProfileItem profileItem = this.profileManager.CurrentProfile;
                 if (profileItem == null)
@@ -321,11 +322,13 @@ namespace Intel.SmartPin
                     DebugTraces.Print(DEBUG_PRINT_LEVEL.DEBUG_PRINT_LEVEL_INFO, "[SmartPinService.OnUpdateCompleteEventHandler] No current profile to update.");
                     DebugTraces.Print(DEBUG_PRINT_LEVEL.DEBUG_PRINT_LEVEL_INFO, "[SmartPinService.OnUpdateCompleteEventHandler] Using temporary profile.");
                     profileItem = new ProfileItem("Update Service Profile");
+                    this.profileManager.CurrentProfile = profileItem;
                 }
 
                 RegistryKey sR_smartPinKey2 = SmartPinRegistry.GetSmartPinKey(true);
                 string sR_valueKeyName = SmartPinRegistry.START_UP_VALUE_KEY;
                 SmartPinRegistry.SetBoolValue(sR_smartPinKey2,sR_valueKeyName,false);
+                sR_smartPinKey2.Close();
 
                 profileItem.OnUpdateCompleteEvent += new ProfileItem_OnUpdateCompleteEventDelegate(this.OnUpdateCompleteEventHandler);
                 profileItem.StartUpdate();

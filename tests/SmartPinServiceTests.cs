@@ -55,12 +55,13 @@ namespace Intel.SmartPin.Tests
             if (message.EndsWith("Update process complete.")) updateComplete.Set();
         }
 
-        private string[] StoreCurrentProfile(params string[] names)
+        // With no current profile, the files are stored for the service's temporary profile.
+        private string[] StoreCurrentProfile(string profileName, params string[] names)
         {
             string[] fileNames = Array.ConvertAll(names, name => Path.Combine(folder, name));
             RegistryKey smartPinKey = SmartPinRegistry.GetSmartPinKey(true);
-            smartPinKey.SetValue("CurrentProfile", "Work");
-            smartPinKey.CreateSubKey("Profiles").SetValue("Work", fileNames, RegistryValueKind.MultiString);
+            if (profileName != null) smartPinKey.SetValue("CurrentProfile", profileName);
+            smartPinKey.CreateSubKey("Profiles").SetValue(profileName ?? "Update Service Profile", fileNames, RegistryValueKind.MultiString);
             smartPinKey.Close();
             return fileNames;
         }
@@ -73,7 +74,7 @@ namespace Intel.SmartPin.Tests
         [Fact]
         public void UpdateNowPinsTheCurrentProfile()
         {
-            string[] fileNames = StoreCurrentProfile("exists.txt", "missing.txt");
+            string[] fileNames = StoreCurrentProfile("Work", "exists.txt", "missing.txt");
             File.WriteAllText(fileNames[0], "");
 
             service.StartService();
@@ -97,24 +98,32 @@ namespace Intel.SmartPin.Tests
         }
 
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void FinishOrStopEndsTheRunningUpdate(bool finishCommand)
+        [InlineData(true, "Work")]
+        [InlineData(false, "Work")]
+        [InlineData(true, null)]    // the temporary profile
+        [InlineData(false, null)]
+        public void FinishOrStopEndsTheRunningUpdate(bool finishCommand, string profileName)
         {
-            string[] fileNames = StoreCurrentProfile("first.txt", "last.txt");
+            string[] fileNames = StoreCurrentProfile(profileName, "first.txt", "last.txt");
             File.WriteAllText(fileNames[0], "");
             File.WriteAllText(fileNames[1], "");
+            Exception stopException = null;
             onTrace = message =>
             {
                 if (!message.EndsWith(fileNames[0] + ".")) return;
-                if (finishCommand) service.Command(SmartPinService.FINISHNOW);
-                else service.StopService();
+                try
+                {
+                    if (finishCommand) service.Command(SmartPinService.FINISHNOW);
+                    else service.StopService();
+                }
+                catch (Exception ex) { stopException = ex; }
             };
 
             service.StartService();
             service.Command(SmartPinService.UPDATENOW);
 
             Assert.True(updateComplete.WaitOne(6000));
+            Assert.Null(stopException);
             Assert.DoesNotContain(traces, message => message.EndsWith(fileNames[1] + "."));
         }
 

@@ -32,6 +32,10 @@ namespace Intel.SmartPinLib.ProfileManager
             {
                 return currentProfile;
             }
+            set
+            {
+                currentProfile = value;
+            }
         }
     }
 }
