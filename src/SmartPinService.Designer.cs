@@ -312,8 +312,7 @@ namespace Intel.SmartPin
                     return;
 
                 RegistryKey smartPinKey = SmartPinRegistry.GetSmartPinKey(true);
-                string valueKeyName = SmartPinRegistry.START_UP_VALUE_KEY;
-                SmartPinRegistry.SetBoolValue(smartPinKey,valueKeyName,true);
+                SmartPinRegistry.SetBoolValue(smartPinKey, SmartPinRegistry.START_UP_VALUE_KEY, true);
                 smartPinKey.Close();
                 this.profileManager = new ProfileManager();
                 ProfileItem profileItem = this.profileManager.CurrentProfile;
@@ -325,10 +324,9 @@ namespace Intel.SmartPin
                     this.profileManager.CurrentProfile = profileItem;
                 }
 
-                RegistryKey sR_smartPinKey2 = SmartPinRegistry.GetSmartPinKey(true);
-                string sR_valueKeyName = SmartPinRegistry.START_UP_VALUE_KEY;
-                SmartPinRegistry.SetBoolValue(sR_smartPinKey2,sR_valueKeyName,false);
-                sR_smartPinKey2.Close();
+                smartPinKey = SmartPinRegistry.GetSmartPinKey(true);
+                SmartPinRegistry.SetBoolValue(smartPinKey, SmartPinRegistry.START_UP_VALUE_KEY, false);
+                smartPinKey.Close();
 
                 profileItem.OnUpdateCompleteEvent += new ProfileItem_OnUpdateCompleteEventDelegate(this.OnUpdateCompleteEventHandler);
                 profileItem.StartUpdate();
