@@ -229,9 +229,7 @@ namespace Intel.SmartPin
                 smartPinKey = null;
             }
 
-            String itemLastUpdateTime = lastUpdateTime.ToLongDateString();
-
-            if (itemLastUpdateTime != DateTime.MaxValue.ToLongDateString())
+            if (lastUpdateTime.ToLongDateString() != DateTime.MaxValue.ToLongDateString())
             {
                 if (lastUpdateTime.AddMilliseconds(this.TIMER_INTERVAL) <= DateTime.Now)  //<-- service re-start from last update
                 {
@@ -240,7 +238,7 @@ namespace Intel.SmartPin
                 else //<-- service re-start without last update
                 {
                     TimeSpan timeDiff = lastUpdateTime.AddMilliseconds(this.TIMER_INTERVAL) - DateTime.Now;
-                    double timerInterval = Convert.ToDouble(timeDiff.Ticks / 10000);
+                    double timerInterval = timeDiff.Ticks / TimeSpan.TicksPerMillisecond;
                     if (timerInterval > this.TIMER_INTERVAL)
                     {
                         timerInterval = 600000; // 1000*60*10 (10 minutes)
