@@ -44,7 +44,7 @@ namespace Intel.SmartPin
             // 
             // serviceController
             // 
-            this.serviceController.ServiceName = "ITMService";
+            this.serviceController.ServiceName = SmartPinService.SMART_PIN_SERVICE_NAME;
             // 
             // ProjectInstaller
             // 
